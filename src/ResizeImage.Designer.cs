@@ -1,11 +1,7 @@
 using System;
 using System.ComponentModel;
-using System.Workflow.ComponentModel.Design;
 using System.Workflow.ComponentModel;
-using System.Workflow.ComponentModel.Compiler;
-using System.Workflow.ComponentModel.Serialization;
 using System.Workflow.Activities;
-using System.Workflow.Activities.Rules;
 
 
 namespace EPiServer.Labs.Workflows.ImageResize

@@ -3,11 +3,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection.Metadata;
-using System.Reflection.PortableExecutable;
+using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
 using System.Workflow.Runtime;
+using EPiServer.PlugIn;
 using EPiServer.Web.Hosting;
 using EPiServer.WorkflowFoundation.Activities;
 
@@ -15,11 +15,11 @@ namespace CmsStandIn
 {
     public class Global : HttpApplication
     {
-        public static string PlugInType;
+        public static Type PlugInType;
         public static string PlugInUrl;
         public static IDictionary<string, object> Parameters = new Dictionary<string, object>();
         public static readonly List<string> Log = new List<string>();
-        private static object runtime;
+        private static WorkflowRuntime runtime;
 
         protected void Application_Start(object sender, EventArgs e)
         {
@@ -27,22 +27,9 @@ namespace CmsStandIn
             UnifiedPathProvider.Saved += OnSaved;
             foreach (string dll in Directory.GetFiles(Server.MapPath("~/bin"), "*.dll"))
                 FindPlugIn(dll);
-            try
-            {
-                StartRuntime();
-            }
-            catch (Exception ex)
-            {
-                Write("The workflow runtime did not start: " + ex.Message);
-            }
-        }
-
-        private static void StartRuntime()
-        {
-            var workflowRuntime = new WorkflowRuntime();
-            workflowRuntime.WorkflowTerminated += (s, e) => Write("Workflow terminated: " + e.Exception.Message);
-            workflowRuntime.StartRuntime();
-            runtime = workflowRuntime;
+            runtime = new WorkflowRuntime();
+            runtime.WorkflowTerminated += (s, args) => Write("Workflow terminated: " + args.Exception.Message);
+            runtime.StartRuntime();
         }
 
         private static void OnSaved(string virtualPath)
@@ -62,7 +49,7 @@ namespace CmsStandIn
         {
             var parameters = new Dictionary<string, object>(Parameters);
             parameters["FileSystemArgs"] = new WorkflowFileSystemEventArgs { VirtualPath = virtualPath };
-            ((WorkflowRuntime)runtime).CreateWorkflow(Type.GetType(PlugInType, true), parameters).Start();
+            runtime.CreateWorkflow(PlugInType, parameters).Start();
         }
 
         private static void Write(string line)
@@ -71,50 +58,17 @@ namespace CmsStandIn
                 Log.Add(line);
         }
 
-        // Reads the attribute from the assembly's metadata, so no type of it needs loading.
         private static void FindPlugIn(string dll)
         {
-            using (var pe = new PEReader(File.OpenRead(dll)))
+            foreach (Type type in Assembly.Load(AssemblyName.GetAssemblyName(dll)).GetTypes())
             {
-                if (!pe.HasMetadata)
-                    return;
-                MetadataReader md = pe.GetMetadataReader();
-                foreach (TypeDefinitionHandle handle in md.TypeDefinitions)
+                var attribute = (WorkflowPlugInAttribute)Attribute.GetCustomAttribute(type, typeof(WorkflowPlugInAttribute));
+                if (attribute != null)
                 {
-                    TypeDefinition type = md.GetTypeDefinition(handle);
-                    foreach (CustomAttributeHandle attributeHandle in type.GetCustomAttributes())
-                    {
-                        CustomAttribute attribute = md.GetCustomAttribute(attributeHandle);
-                        if (attribute.Constructor.Kind != HandleKind.MemberReference)
-                            continue;
-                        EntityHandle parent = md.GetMemberReference((MemberReferenceHandle)attribute.Constructor).Parent;
-                        if (parent.Kind != HandleKind.TypeReference || md.GetString(md.GetTypeReference((TypeReferenceHandle)parent).Name) != "WorkflowPlugInAttribute")
-                            continue;
-                        PlugInType = md.GetString(type.Namespace) + "." + md.GetString(type.Name) + ", " + md.GetString(md.GetAssemblyDefinition().Name);
-                        PlugInUrl = ReadUrl(md.GetBlobReader(attribute.Value));
-                    }
+                    PlugInType = type;
+                    PlugInUrl = attribute.Url;
                 }
             }
-        }
-
-        private static string ReadUrl(BlobReader blob)
-        {
-            blob.ReadUInt16();
-            for (int count = blob.ReadUInt16(); count > 0; count--)
-            {
-                blob.ReadByte();
-                byte kind = blob.ReadByte();
-                if (kind == (byte)SerializationTypeCode.Enum)
-                    blob.ReadSerializedString();
-                string name = blob.ReadSerializedString();
-                if (kind != (byte)SerializationTypeCode.String)
-                    blob.ReadInt32();
-                else if (name == "Url")
-                    return blob.ReadSerializedString();
-                else
-                    blob.ReadSerializedString();
-            }
-            return null;
         }
     }
 }
