@@ -86,13 +86,13 @@ namespace EPiServer.Labs.Workflows.ImageResize
             Image image = null;
             Bitmap newImage = null;
             Stream img = null;
+            Stream stream = null;
             try
             {
                 Monitor.Enter(ImageLock);
                 //Opens the changed file 
-                Stream stream = VirtualPathProvider.OpenFile(File);
+                stream = VirtualPathProvider.OpenFile(File);
                 image = Image.FromStream(stream);
-                stream.Close();
 
                 int width = image.Width;
                 int height = image.Height;
@@ -150,10 +150,12 @@ namespace EPiServer.Labs.Workflows.ImageResize
             }
             finally
             {
-                // Disposes the source, closes the output stream and disposes the bitmap whether or
-                // not the resize succeeded, then releases the lock.
+                // Disposes the source, closes the source and output streams and disposes the bitmap
+                // whether or not the resize succeeded, then releases the lock.
                 if (image != null)
                     image.Dispose();
+                if (stream != null)
+                    stream.Close();
                 if (img != null)
                     img.Close();
                 if (newImage != null)
@@ -219,9 +221,12 @@ namespace EPiServer.Labs.Workflows.ImageResize
             }
             // Copies this workflow wrote are skipped. This test compares exact strings, not
             // lowercased ones.
-            if (CRCFiles.Contains(File))
+            lock (ImageLock)
             {
-                args.Result = false;
+                if (CRCFiles.Contains(File))
+                {
+                    args.Result = false;
+                }
             }
         }
 
