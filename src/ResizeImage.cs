@@ -85,7 +85,7 @@ namespace EPiServer.Labs.Workflows.ImageResize
         {
             Image image = null;
             Bitmap newImage = null;
-            Stream img = null;
+            Stream outputStream = null;
             Stream stream = null;
             try
             {
@@ -131,22 +131,22 @@ namespace EPiServer.Labs.Workflows.ImageResize
                 var format = image.RawFormat;
                 string sDirectory = VirtualPathUtility.GetDirectory(File);
                 string pattern = NewFileName;
-                string sFileNmae = Path.GetFileNameWithoutExtension(VirtualPathUtility.GetFileName(File));
+                string sFileName = Path.GetFileNameWithoutExtension(VirtualPathUtility.GetFileName(File));
                 string sExt = VirtualPathUtility.GetExtension(File);
                 // NewFileName is a String.Format pattern where {0} is the name without its
                 // extension and {1} is the extension without its dot. For example, "{0}_small.{1}"
                 // applied to /images/photo.jpg gives /images/photo_small.jpg in the same folder.
-                string sSaveFile = VirtualPathUtility.Combine(sDirectory, string.Format(pattern, sFileNmae, sExt.TrimStart('.')));
+                string sSaveFile = VirtualPathUtility.Combine(sDirectory, string.Format(pattern, sFileName, sExt.TrimStart('.')));
                 // The path is recorded before the file is created, so that if writing the copy
                 // starts this workflow for it, ShouldResizeImage finds the path and skips it.
                 CRCFiles.Add(sSaveFile);
                 UnifiedDirectory oDir = (UnifiedDirectory)HostingEnvironment.VirtualPathProvider.GetDirectory(VirtualPathUtility.GetDirectory(File));
-                UnifiedFile sFile = oDir.CreateFile(VirtualPathUtility.GetFileName(sSaveFile));
+                UnifiedFile oFile = oDir.CreateFile(VirtualPathUtility.GetFileName(sSaveFile));
                 
                 // FileMode.Create replaces any file of that name, so saving the source again
                 // overwrites its earlier copy.
-                img = sFile.Open(FileMode.Create);
-                newImage.Save(img, format);
+                outputStream = oFile.Open(FileMode.Create);
+                newImage.Save(outputStream, format);
             }
             finally
             {
@@ -156,8 +156,8 @@ namespace EPiServer.Labs.Workflows.ImageResize
                     image.Dispose();
                 if (stream != null)
                     stream.Close();
-                if (img != null)
-                    img.Close();
+                if (outputStream != null)
+                    outputStream.Close();
                 if (newImage != null)
                     newImage.Dispose();
                 Monitor.Exit(ImageLock);
