@@ -98,7 +98,7 @@ namespace EPiServer.Labs.Workflows.ImageResize
                 int height = image.Height;
 
                 // Resize
-                double ratio = ((double)width) / ((double)height);
+                double ratio = (double)width / height;
 
                 // Width is clamped first and height second, both using the original aspect ratio,
                 // so the result fits both limits. For example, 1600x1200 (ratio 1.333) with
@@ -110,7 +110,7 @@ namespace EPiServer.Labs.Workflows.ImageResize
                     if (width > newWidth)
                     {
                         width = newWidth;
-                        height = (int)((double)newWidth / ratio);
+                        height = (int)(newWidth / ratio);
                     }
                 }
 
@@ -173,7 +173,7 @@ namespace EPiServer.Labs.Workflows.ImageResize
             //create a new Bitmap the size of the new image
             Bitmap newImage = new Bitmap(newWidth, newHeight);
             //create a new graphic from the Bitmap
-            using (Graphics graphic = Graphics.FromImage((Image)newImage))
+            using (Graphics graphic = Graphics.FromImage(newImage))
             {
                 graphic.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                 graphic.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
