@@ -130,13 +130,12 @@ namespace EPiServer.Labs.Workflows.ImageResize
                 // whatever extension the pattern produces.
                 var format = image.RawFormat;
                 string sDirectory = VirtualPathUtility.GetDirectory(File);
-                string pattern = NewFileName;
                 string sFileName = Path.GetFileNameWithoutExtension(VirtualPathUtility.GetFileName(File));
                 string sExt = VirtualPathUtility.GetExtension(File);
                 // NewFileName is a String.Format pattern where {0} is the name without its
                 // extension and {1} is the extension without its dot. For example, "{0}_small.{1}"
                 // applied to /images/photo.jpg gives /images/photo_small.jpg in the same folder.
-                string sSaveFile = VirtualPathUtility.Combine(sDirectory, string.Format(pattern, sFileName, sExt.TrimStart('.')));
+                string sSaveFile = VirtualPathUtility.Combine(sDirectory, string.Format(NewFileName, sFileName, sExt.TrimStart('.')));
                 // The path is recorded before the file is created, so that if writing the copy
                 // starts this workflow for it, ShouldResizeImage finds the path and skips it.
                 CRCFiles.Add(sSaveFile);
